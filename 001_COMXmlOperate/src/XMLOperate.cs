@@ -58,6 +58,39 @@ namespace COM.XmlOperate
         }
     }
 
+    /// <summary>
+    /// Reads menu entries from the menu files and writes configuration documents back.
+    /// </summary>
+    public class XMLOperate
+    {
+        public static XMLOperate Instance { get; } = new XMLOperate();
+
+        /// <summary>
+        /// One Func element: its ID, its IsVisible flag (true or false) and its own Func elements
+        /// as children, read the same way with this node as their parent.
+        /// </summary>
+        public MenuInfo GetMenuFromXmlNode(XmlNode node, XmlNode parentNode)
+        {
+            MenuInfo menu = new MenuInfo();
+            menu.ID = System.Convert.ToInt32(node.Attributes["ID"].Value);
+            menu.IsVisible = FormatterHelper.Bool2Visibility(System.Convert.ToBoolean(node.Attributes["IsVisible"].Value));
+            menu.Children = new List<MenuInfo>();
+            foreach (XmlNode child in node.SelectNodes("Func"))
+            {
+                menu.Children.Add(GetMenuFromXmlNode(child, node));
+            }
+            return menu;
+        }
+
+        /// <summary>
+        /// Writes the document to the path that DESCryptoService.GetDocument reads it from.
+        /// </summary>
+        public static void SaveFile(XmlDocument doc, string path)
+        {
+            doc.Save(path);
+        }
+    }
+
     public class TradeKeyValueModel
     {
         public string Name

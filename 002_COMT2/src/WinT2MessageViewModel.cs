@@ -40,7 +40,7 @@ namespace COM.T2
         {
             if (vm != null && currentDispather != null)
             {
-                currentDispather.BeginInvoke(new System.Action(() => LstT2Msg.Add(model)));
+                currentDispather.BeginInvoke(DispatcherPriority.Normal, new System.Action(() => LstT2Msg.Add(model)));
             }
         }
 
