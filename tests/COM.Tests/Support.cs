@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -96,6 +97,15 @@ namespace COM.Tests
                 Assert.True(done.Wait(5000), "no callback");
             }
             return received;
+        }
+
+        /// <summary>
+        /// The values sent for the function, in the order of the function file's fields.
+        /// </summary>
+        public static object[] SentInFileOrder(this T2Backend backend, int functionId)
+        {
+            var fields = backend.Sent(functionId);
+            return T2FuncPara.GetT2Para(functionId).Select(k => fields[k]).ToArray();
         }
 
         public static void WriteUserAccounts(string xml)
