@@ -63,7 +63,7 @@ namespace COM.T2
             CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(), CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
-            return System.Text.Encoding.Default.GetString(ms.ToArray());
+            return System.Text.Encoding.UTF8.GetString(ms.ToArray());
         }
     }
 }
