@@ -1,14 +1,14 @@
 using COM.Model;
 using COM.T2;
 using HSUCF.Service;
-using System.Collections.Generic;
 using Xunit;
+using static COM.Tests.Support;
 
 namespace COM.Tests.Core
 {
     public class KLineAuthorityTests
     {
-        private static T2Backend Backend()
+        private static T2Backend AttachedBackend()
         {
             var backend = new T2Backend();
             backend.Attach();
@@ -16,32 +16,27 @@ namespace COM.Tests.Core
             return backend;
         }
 
-        private static IEnumerable<IDictionary<string, object>> Rows(string field, string value)
-        {
-            return new[] { new Dictionary<string, object> { { field, value } } };
-        }
-
         [Fact]
         public void RightsOfBothTradeModes()
         {
-            var backend = Backend();
-            backend.On(315010, r => Rows("result", "1"));
-            backend.On(80054643, r => Rows("value", "1"));
+            var backend = AttachedBackend();
+            backend.Answer(315010, Row("result", "1"));
+            backend.Answer(80054643, Row("value", "1"));
 
             T2Operate.GetKLineAuthority();
 
             Assert.True(GlobalData.KLineAuthorityDic[11112]);
             Assert.True(GlobalData.KLineAuthorityDic[11115]);
-            Assert.Equal("K_AUTHORITY", backend.Requests.Find(r => r.FunctionID == 315010).Fields["key"]);
-            Assert.Equal("is_show_kline", backend.Requests.Find(r => r.FunctionID == 80054643).Fields["key"]);
+            Assert.Equal("K_AUTHORITY", backend.Sent(315010)["key"]);
+            Assert.Equal("is_show_kline", backend.Sent(80054643)["key"]);
         }
 
         [Fact]
         public void AnAnswerWithoutItsFieldOrAnErrorGivesNoRight()
         {
-            var backend = Backend();
-            backend.On(315010, r => Rows("other", "1"));
-            backend.On(80054643, r => new[] { new Dictionary<string, object> { { "error_no", 1 }, { "error_info", "[1][busy][]" } } });
+            var backend = AttachedBackend();
+            backend.Answer(315010, Row("other", "1"));
+            backend.AnswerError(80054643, "[1][busy][]");
 
             T2Operate.GetKLineAuthority();
 
