@@ -215,7 +215,7 @@ namespace COM.XmlOperate
             // The colour is bound to the row's own data item, reached through the ancestor
             // DataGridRow, rather than to the cell content. This lets the converter see the raw
             // column value.
-            var profitBinding = new Binding(columnName)
+            var profitBinding = new Binding("Item." + columnName)
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(DataGridRow), 1),
                 Converter = cvtProfitLoss,

@@ -247,8 +247,8 @@ namespace COM.XmlOperate
                                 m.TradeAccount = child.Attributes[strTradeAccount].Value;
                                 m.OrderAmount = Convert.ToInt32(child.Attributes[strAmount].Value);
                                 m.OrderPrice = Convert.ToDecimal(child.Attributes[strPrice].Value);
-                                // JQNum is written on save but never read back here.
                                 m.JqNoInfo = Convert.ToString(child.Attributes[strjqNo].Value);//T2
+                                m.JqNumInfo = Convert.ToString(child.Attributes[strjqNum].Value);
                                 m.MarkOrTransfer = child.Attributes[strMarkOrTransfer].Value;
                                 lst.Add(m);
                             }

@@ -141,7 +141,7 @@ namespace COM.XmlOperate
 
             hRead.Document = doc;
             // Each KeyValues element supplies the Name shared by all its children, and every child
-            // must carry Key and Value attributes.
+            // element must carry Key and Value attributes.
             var keyList = hRead.GetXmlNodeList("trade/KeyValues");
             foreach (XmlNode keyNode in keyList)
             {
@@ -149,6 +149,7 @@ namespace COM.XmlOperate
 
                 foreach (XmlNode node in keyNode.ChildNodes)
                 {
+                    if (node.NodeType != XmlNodeType.Element) continue;
                     TradeKeyValueModel m = new TradeKeyValueModel();
                     m.Name = name;
                     m.Key = node.Attributes["Key"].Value;

@@ -49,7 +49,7 @@ namespace COM.T2
                 List<string> authParameter = new List<string>
                         { "trade_user_id", "trade_account", "goods_code", "goods_mode"};
                 List<object> authValue = new List<object>
-                       { COM.Model.GlobalData.UserId, tradeAccount, code, "10" };
+                       { COM.Model.GlobalData.UserId, tradeAccount, code, string.IsNullOrEmpty(goosMode) ? "10" : goosMode };
                 int cmdId = 305681;
                 T2Helper.AddCMDInfo(cmdId, "委托商品信息查询", authParameter, authValue);
                 try

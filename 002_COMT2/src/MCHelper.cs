@@ -15,8 +15,9 @@ namespace COM.T2
 
 		/// <summary>
 		/// Returns the cached subscriber for a topic or creates, wires and subscribes a new one.
-		/// Returns null when creation fails with an MC2Exception, so callers must check. A second
-		/// call for the same topic returns the cached subscriber and never attaches its handler.
+		/// Returns null when creation or the subscribe fails with an MC2Exception, so callers must
+		/// check; the topic is then not cached and a later call tries again. A second call for the
+		/// same topic returns the cached subscriber and never attaches its handler.
 		/// </summary>
 		public static IMC2Subscriber InitMCSubscriber(string topic, OnReceivedPubMsgEventHandler Recieved)
 		{
@@ -30,13 +31,16 @@ namespace COM.T2
 					// after the subscribe is missed.
 					iMC2Subscriber.OnPublished += Recieved.Invoke;
 					SubTopic(iMC2Subscriber, topic);
-					// The topic is cached even when SubTopic logged a failed subscribe, so later
-					// calls will not retry it.
 					dicMc.Add(topic, iMC2Subscriber);
 				}
 				catch (MC2Exception ex)
 				{
 					HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
+					if (iMC2Subscriber != null)
+					{
+						((IDisposable)iMC2Subscriber).Dispose();
+						iMC2Subscriber = null;
+					}
 				}
 			}
 			else
@@ -199,19 +203,20 @@ namespace COM.T2
 				}
 				try
 				{
-					// Waits up to 3000 ms. A failure is only logged, leaving the caller unaware.
+					// Waits up to 3000 ms. A failure is logged and passed on to the caller.
 					subscriber.Subscribe(iMC2SubscribeParameter, 3000u);
 				}
 				catch (MC2Exception ex)
 				{
 					HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
+					throw;
 				}
 			}
 		}
 
 		/// <summary>
 		/// Cancels and disposes every cached subscriber. A failure on one topic is logged and the
-		/// loop goes on. The cache is cleared even for topics whose cancel threw.
+		/// loop goes on. Subscribers whose cancel threw are disposed and dropped too.
 		/// </summary>
 		public static void CancelAllTopic()
 		{
@@ -220,11 +225,14 @@ namespace COM.T2
 				try
 				{
 					item.Value.CancelSubscribe(item.Key);
-					((IDisposable)item.Value).Dispose();
 				}
 				catch (MC2Exception ex)
 				{
 					HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
+				}
+				finally
+				{
+					((IDisposable)item.Value).Dispose();
 				}
 			}
 			dicMc.Clear();
@@ -232,7 +240,7 @@ namespace COM.T2
 
 		/// <summary>
 		/// Removes the topic from the cache before cancelling, so a failed cancel still drops it.
-		/// The subscriber is not disposed here, unlike CancelAllTopic. Unknown topics are ignored.
+		/// The subscriber is then disposed, as in CancelAllTopic. Unknown topics are ignored.
 		/// </summary>
 		public static void CancelTopic(string topicName)
 		{
@@ -253,6 +261,10 @@ namespace COM.T2
 			catch (MC2Exception ex)
 			{
 				HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
+			}
+			finally
+			{
+				((IDisposable)iMC2Subscriber).Dispose();
 			}
 		}
 	}

@@ -29,11 +29,14 @@ namespace COM.T2
 				winT2MessageModel.SendMsgValue = funcValue;
 				winT2MessageModel.Date = DateTime.Now;
 				WinT2MessageModel winT2MessageModel2 = winT2MessageModel;
-				if (lstT2CMD == null)
+				lock (lockObj)
 				{
-					lstT2CMD = new List<WinT2MessageModel>();
+					if (lstT2CMD == null)
+					{
+						lstT2CMD = new List<WinT2MessageModel>();
+					}
+					lstT2CMD.Add(winT2MessageModel2);
 				}
-				lstT2CMD.Add(winT2MessageModel2);
 				WinT2MessageViewModel.GetInstance(null).AddModel(winT2MessageModel2);
 			}
 		}
@@ -47,8 +50,7 @@ namespace COM.T2
 		{
 			if (lstT2CMD != null)
 			{
-				// The lock guards only this lookup and removal. AddCMDInfo appends without taking
-				// it.
+				// The same lock guards AddCMDInfo's append.
 				lock (lockObj)
 				{
 					WinT2MessageModel winT2MessageModel = lstT2CMD.FirstOrDefault((WinT2MessageModel a) => a.FunctionID == functionID);

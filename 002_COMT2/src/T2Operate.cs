@@ -15,6 +15,7 @@ using COM.Model;
 using HSUCF.WPF.Core;
 using System.Configuration;
 using System.IO;
+using System.Web;
 using COM.XmlOperate;
 using COM.Interface;
 
@@ -25,7 +26,7 @@ namespace COM.T2
         #region 获取市场状态
         public static bool GetTradeStatus(string marketId, OnReceivedDataTableDelegate callback)
         {
-            bool result = true;
+            bool result = false;
 
             if (UcfContext.T2.Connected)
             {
@@ -39,6 +40,7 @@ namespace COM.T2
                     T2Exception t2ex = null;
                     string errorInfo = string.Empty;
                     AsyncSendT2(funcID, "tradeStatus", keys, values, callback, ref t2ex);
+                    result = t2ex == null;
                 }
                 catch (T2Exception ex)
                 {
@@ -543,6 +545,10 @@ namespace COM.T2
                 catch (Exception ex)
                 {
                     UcfContext.LogError(ex.ToString());
+                }
+                finally
+                {
+                    UcfContext.T2.ReleaseT2Esbmsg(esbMsg);
                 }
             }
             return result;
@@ -1224,6 +1230,10 @@ namespace COM.T2
                 {
                     UcfContext.LogError(ex.ToString());
                 }
+                finally
+                {
+                    UcfContext.T2.ReleaseT2Esbmsg(esbMsg);
+                }
 
             }
 
@@ -1280,11 +1290,15 @@ namespace COM.T2
                     resultValue = false;
                     UcfContext.LogError(ex.ToString());
                 }
+                finally
+                {
+                    UcfContext.T2.ReleaseT2Esbmsg(esbMsg);
+                }
 
             }
             else
             {
-
+                resultValue = false;
             }
             
             return resultValue;
@@ -1374,7 +1388,7 @@ namespace COM.T2
                 try
                 {
                     esbMsg = UcfContext.T2.GetT2Esbmsg(functionID, -1, -1, -1, -1);
-                    esbMsg.SystemNo = functionID;
+                    esbMsg.SystemNo = 2;
                     string logContent = TradeHelper.GetTradeInfoStr(functionID, "GetKLineAuthorityById", keys, values);
                     UcfContext.LogInfo(logContent);
                     dt = UcfContext.T2.GetDataTable(esbMsg, keys, values);
@@ -2080,7 +2094,7 @@ namespace COM.T2
             strBuilder.Append('{');
             for (int i = 0; i < keys.Count; i++)
             {
-                strBuilder.Append(string.Format("\"{0}\":\"{1}\",", keys[i], values[i]));
+                strBuilder.Append(string.Format(i == 0 ? "\"{0}\":\"{1}\"" : ",\"{0}\":\"{1}\"", HttpUtility.JavaScriptStringEncode(keys[i]), HttpUtility.JavaScriptStringEncode(Convert.ToString(values[i]))));
             }
             strBuilder.Append('}');
             return strBuilder.ToString();
@@ -2157,7 +2171,7 @@ namespace COM.T2
         {
             DataTable dt = null;
             string err = "";
-            if (UcfContext.T2.Connected)
+            if (UcfContext.T2.Connected && GlobalData.MarketDic.ContainsKey(11112))
             {
                 T2Exception t2ex = null;
 
@@ -2186,7 +2200,7 @@ namespace COM.T2
             bool returnvalue = false;
             string err = "";
             msg = "";
-            if (UcfContext.T2.Connected)
+            if (UcfContext.T2.Connected && GlobalData.MarketDic.ContainsKey(11112))
             {
                
 
@@ -2335,7 +2349,7 @@ namespace COM.T2
             
             T2Exception t2ex = null;
             AsyncSendT2(314309, "重置密码", keys, values, callback, ref t2ex);
-            if (t2ex!=null)
+            if (t2ex!=null || !UcfContext.T2.Connected)
                 return false;
 
 

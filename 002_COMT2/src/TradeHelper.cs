@@ -129,7 +129,7 @@ namespace COM.T2
 
         public static string doRevokeEntrust(ObservableCollection<EntrustInfoModel> entrustInfo, GlobalData.EntrustMode entrustMode, ITradeEntrust doEntrust, Action onCompleted = null)
         {
-            if (entrustInfo == null) return "";
+            if (entrustInfo == null || entrustInfo.Count == 0) return "";
             int successCount = 0;
             int failCount = 0;
             bool isSuccess = false;
@@ -193,7 +193,7 @@ namespace COM.T2
                                 if (entrustInfo[0].EntrustPreNo == "")
                                 {
                                     lstSuccessEntrNo = lstSuccessEntrNo + entrustInfo[0].EntrustNo;
-                                    lstSuccessEntrNo = "1";
+                                    if (lstSuccessEntrNo == "") lstSuccessEntrNo = "1";
                                 }
                                 else
                                 {
@@ -281,8 +281,10 @@ namespace COM.T2
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    UcfContext.LogException(ex);
+                    HsMessageBox.Show(ex.Message, "撤销确认", MessageBoxButton.OK);
                 }
                 finally
                 {

@@ -1,6 +1,7 @@
 using COM.Model;
 using COM.T2;
 using HSUCF.Service;
+using System.Linq;
 using Xunit;
 using static COM.Tests.Support;
 
@@ -29,6 +30,7 @@ namespace COM.Tests.Core
             Assert.True(GlobalData.KLineAuthorityDic[11115]);
             Assert.Equal("K_AUTHORITY", backend.Sent(315010)["key"]);
             Assert.Equal("is_show_kline", backend.Sent(80054643)["key"]);
+            Assert.Equal(2, backend.Requests.Single(r => r.FunctionID == 80054643).SystemNo);
         }
 
         [Fact]

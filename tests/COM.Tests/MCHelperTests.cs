@@ -101,6 +101,19 @@ namespace COM.Tests
         }
 
         [Fact]
+        public void ARefusedSubscribeIsTriedAgain()
+        {
+            centre.Refused.Add("exchange.uft.market.status");
+            Assert.Null(Subscribe("exchange.uft.market.status"));
+            Assert.Empty(centre.Subscriptions);
+
+            centre.Refused.Clear();
+            Assert.NotNull(Subscribe("exchange.uft.market.status"));
+            centre.Publish("exchange.uft.market.status", Row("market_id", "M1", "trade_mode", "1", "market_status", "2"));
+            Assert.Single(received);
+        }
+
+        [Fact]
         public void ShortPushesAndAMissingCentreGiveNull()
         {
             Assert.Null(MCHelper.GetPublishedMsg(1, new byte[20], null));

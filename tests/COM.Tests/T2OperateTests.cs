@@ -83,6 +83,9 @@ namespace COM.Tests
 
             backend.Answer(80051163, Row("user_type", "2"));
             Assert.False(T2Operate.GetSellerMenu());
+
+            T2Backend.Detach();
+            Assert.False(T2Operate.GetTradeStatus("M2", null));
         }
 
         [Fact]
@@ -187,6 +190,9 @@ namespace COM.Tests
             Assert.Equal(new[] { "S1", "S2" }, Column(Unpacked(signed[4]), "sign_id"));
             Assert.Equal(new[] { "C1" }, Column(Unpacked(signed[5]), "sign_center_id"));
             Assert.Equal(1, backend.Sent(306156)["1"]);
+
+            T2Backend.Detach();
+            Assert.False(T2Operate.SignAgreeQuery("Y", null));
         }
 
         [Fact]
@@ -275,6 +281,10 @@ namespace COM.Tests
             backend.Answer(307395, Row("report_file_list", "", "success", "false", "result_msg", "已确认"));
             Assert.False(T2Operate.ConfirmSettReportList("Y", "20261201", out msg));
             Assert.Equal("已确认", msg);
+
+            GlobalData.MarketDic.Clear();
+            Assert.Null(T2Operate.GetStatementList("20261201"));
+            Assert.False(T2Operate.ConfirmSettReportList("Y", "20261201", out msg));
         }
 
         [Fact]
@@ -296,8 +306,11 @@ namespace COM.Tests
             var registered = backend.Sent(306118);
             Assert.Equal(new[] { "jsonObject" }, registered.Keys);
             Assert.Equal("{\"formCode\":\"BASIC_MCHT_USER_FORM\",\"status\":\"3\",\"bizType\":\"userReg\",\"exchangeId\":\"0\",\"account\":\"acc\",\"partFullName\":\"张三\",\"password\":\"pw\","
-                + "\"certType\":\"1\",\"certNo\":\"110\",\"perZipcode\":\"100000\",\"cellPhone\":\"138\",\"perEmail\":\"a@b\",\"regChkCode\":\"8421\",\"partCategories1\":\"mchtType02\",}", registered["jsonObject"]);
+                + "\"certType\":\"1\",\"certNo\":\"110\",\"perZipcode\":\"100000\",\"cellPhone\":\"138\",\"perEmail\":\"a@b\",\"regChkCode\":\"8421\",\"partCategories1\":\"mchtType02\"}", registered["jsonObject"]);
             Assert.Equal(new object[] { "password", "8421", "acc" }, new[] { "pwd_type", "auth_code", "user_account" }.Select(k => backend.Sent(314309)[k]));
+
+            T2Backend.Detach();
+            Assert.False(T2Operate.ResetPwd("acc", "8421", null));
         }
 
         [Fact]
@@ -315,7 +328,7 @@ namespace COM.Tests
             Assert.Null(error);
             Assert.All(backend.Requests, r => Assert.Equal("x", r.Fields["k"]));
             Assert.Equal(new[] { "a", "b" }, Column(T2Operate.GetDtFromByteArray(Packed(new[] { "f" }, "a", "b")), "f"));
-            Assert.Equal("{\"a\":\"1\",}", T2Operate.GetJsonObject(new List<string> { "a" }, new List<object> { 1 }));
+            Assert.Equal("{\"a\":\"1\",\"b\":\"say \\\"hi\\\"\"}", T2Operate.GetJsonObject(new List<string> { "a", "b" }, new List<object> { 1, "say \"hi\"" }));
         }
 
         [Fact]

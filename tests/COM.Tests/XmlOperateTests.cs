@@ -29,8 +29,8 @@ namespace COM.Tests
 
             var read = Assert.Single(SpotSaleXmlHelper.GetPreLst("buy"));
             Assert.NotSame(orders, SpotSaleXmlHelper.GetPreLst("buy"));
-            Assert.Equal(new object[] { true, "600001", "名称600001", "T1", 10, 12.5m, "J1", "0" },
-                new object[] { read.IsNoName, read.StockCode, read.StockName, read.TradeAccount, read.OrderAmount, read.OrderPrice, read.JqNoInfo, read.MarkOrTransfer });
+            Assert.Equal(new object[] { true, "600001", "名称600001", "T1", 10, 12.5m, "J1", "3", "0" },
+                new object[] { read.IsNoName, read.StockCode, read.StockName, read.TradeAccount, read.OrderAmount, read.OrderPrice, read.JqNoInfo, read.JqNumInfo, read.MarkOrTransfer });
         }
 
         [Fact]

@@ -52,6 +52,11 @@ namespace HSUCF.Service
             current = null;
         }
 
+        /// <summary>
+        /// Topics whose subscribe the centre refuses, with an MC2Exception.
+        /// </summary>
+        public HashSet<string> Refused { get; } = new HashSet<string>();
+
         public List<Subscription> Subscriptions
         {
             get
@@ -79,6 +84,10 @@ namespace HSUCF.Service
 
         internal int Subscribe(MC2Subscriber subscriber, MC2SubscribeParameter parameter)
         {
+            if (Refused.Contains(parameter.TopicName))
+            {
+                throw new MC2Exception("subscribe refused for topic " + parameter.TopicName);
+            }
             var subscription = new Subscription
             {
                 Topic = parameter.TopicName,
