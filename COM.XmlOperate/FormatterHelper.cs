@@ -34,59 +34,59 @@ namespace COM.XmlOperate
                 // Convert.ToDecimal throw.
                 if (Convert.ToDecimal(time.Substring(0, 1)) > 2)
                 {
-                    string stR0 = "0" + time.Substring(0, 1);
-                    string stR1 = time.Substring(1, 2);
-                    string stR2 = time.Substring(3, 2);
-                    return (stR0 + ":" + stR1 + ":" + stR2);
+                    string hour = "0" + time.Substring(0, 1);
+                    string minute = time.Substring(1, 2);
+                    string second = time.Substring(3, 2);
+                    return (hour + ":" + minute + ":" + second);
                 }
                 else
                 {
                     // Characters beyond the sixth are ignored, so "1430159" gives "14:30:15".
-                    string stR0 = time.Substring(0, 2);
-                    string stR1 = time.Substring(2, 2);
-                    string stR2 = time.Substring(4, 2);
-                    return (stR0 + ":" + stR1 + ":" + stR2);
+                    string hour = time.Substring(0, 2);
+                    string minute = time.Substring(2, 2);
+                    string second = time.Substring(4, 2);
+                    return (hour + ":" + minute + ":" + second);
                 }
                 
             }
             else if (time.Length == 5)
             {
 
-                string stR0 = "0" + time.Substring(0, 1);
-                string stR1 = time.Substring(1, 2);
-                string stR2 = time.Substring(3, 2);
-                return (stR0 + ":" + stR1 + ":" + stR2);
+                string hour = "0" + time.Substring(0, 1);
+                string minute = time.Substring(1, 2);
+                string second = time.Substring(3, 2);
+                return (hour + ":" + minute + ":" + second);
 
             }
             else if (time.Length == 4)
             {
-                string stR0 = "00";
-                string stR1 = time.Substring(0, 2);
-                string stR2 = time.Substring(2, 2);
-                return (stR0 + ":" + stR1 + ":" + stR2);
+                string hour = "00";
+                string minute = time.Substring(0, 2);
+                string second = time.Substring(2, 2);
+                return (hour + ":" + minute + ":" + second);
 
             }
             else if (time.Length == 3)
             {
 
-                string stR0 = "00";
-                string stR1 = "0" + time.Substring(0, 1);
-                string stR2 = time.Substring(1, 2);
-                return (stR0 + ":" + stR1 + ":" + stR2);
+                string hour = "00";
+                string minute = "0" + time.Substring(0, 1);
+                string second = time.Substring(1, 2);
+                return (hour + ":" + minute + ":" + second);
             }
             else if (time.Length == 2)
             {
-                string stR0 = "00";
-                string stR1 = "00";
-                string stR2 = time.Substring(0, 2);
-                return (stR0 + ":" + stR1 + ":" + stR2);
+                string hour = "00";
+                string minute = "00";
+                string second = time.Substring(0, 2);
+                return (hour + ":" + minute + ":" + second);
             }
             else if (time.Length == 1)
             {
-                string stR0 = "00";
-                string stR1 = "00";
-                string stR2 = "0" + time.Substring(0, 1);
-                return stR0 + ":" + stR1 + ":" + stR2;
+                string hour = "00";
+                string minute = "00";
+                string second = "0" + time.Substring(0, 1);
+                return hour + ":" + minute + ":" + second;
             }
 
             return time;
@@ -100,19 +100,19 @@ namespace COM.XmlOperate
         {
             if (date.Length == 8)
             {
-                string stR0 = date.Substring(0, 4);
-                string stR1 = date.Substring(4, 2);
-                string stR2 = date.Substring(6, 2);
-                return (stR0 + "-" + stR1 + "-" +stR2);
+                string year = date.Substring(0, 4);
+                string month = date.Substring(4, 2);
+                string day = date.Substring(6, 2);
+                return (year + "-" + month + "-" +day);
             }
             return date;
            
         }
 
-        public static Visibility Bool2Visibility(bool str)
+        public static Visibility Bool2Visibility(bool visible)
         {
             Visibility vis = Visibility.Visible;
-            if (!str)
+            if (!visible)
             {
                 vis = Visibility.Collapsed;
             }
@@ -185,7 +185,7 @@ namespace COM.XmlOperate
         readonly static string[] ProfitLossColumns = new string[] { "IncomeBalance", "LatestBalance" };
 
         /// <summary>
-        /// 图5样式：单元格水平对齐 + 收益颜色（当值 < 0 显示红色）
+        /// 单元格水平对齐 + 收益颜色（当值 < 0 显示红色）
         /// </summary>
         /// <param name="baseStyle">原有水平对齐的样式（leftCell/centerCell/rightCell）</param>
         /// <param name="columnName">绑定的列名</param>
@@ -193,7 +193,7 @@ namespace COM.XmlOperate
         /// <returns>合并后的单元格样式</returns>
         private static Style CreateProfitLossCellStyle(Style baseStyle, string columnName, string alignment)
         {
-            // 1. 创建以图4根样式为基础的新样式
+            // 创建以原有水平对齐样式为基础的新样式
             var cellStyle = new Style(typeof(DataGridCell), baseStyle);
 
          
@@ -280,20 +280,20 @@ namespace COM.XmlOperate
             // either is missing, or the grid has no columns, nothing is added and the collection
             // is left as it was.
             MyColumnLayout columnLayout = MyColumnLayout.CreateInstance();
-            MyGroup groupBuy = columnLayout.FindGroupByName(funcID.ToString());
-            if (groupBuy== null)
+            MyGroup group = columnLayout.FindGroupByName(funcID.ToString());
+            if (group== null)
             {
                 return;
             }
-            MyGrid gridBuy = groupBuy.FindGridByName(datagridName);
-            if (gridBuy == null || gridBuy.ColumnList ==null)
+            MyGrid grid = group.FindGridByName(datagridName);
+            if (grid == null || grid.ColumnList ==null)
             {
                 return;
             }
 
             // Columns are added in DisplayIndex order, and the collection is not cleared first.
             // Calling this twice appends a second set of columns.
-            var columnList = gridBuy.ColumnList.OrderBy(b => { return b.DisplayIndex; });
+            var columnList = grid.ColumnList.OrderBy(b => { return b.DisplayIndex; });
 
             foreach (var item in columnList)
             {
@@ -338,9 +338,9 @@ namespace COM.XmlOperate
             var binding = new Binding(item.ColName);
             binding.Mode = BindingMode.TwoWay;
             binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-            var editTextFactory = new FrameworkElementFactory(typeof(HsCheckBox));
-             editTextFactory.SetValue(HsCheckBox.IsCheckedProperty, binding);
-            cellTemplate.VisualTree = editTextFactory;
+            var checkBoxFactory = new FrameworkElementFactory(typeof(HsCheckBox));
+             checkBoxFactory.SetValue(HsCheckBox.IsCheckedProperty, binding);
+            cellTemplate.VisualTree = checkBoxFactory;
             return new DataGridTemplateColumn
             {
                 Width = item.Width,
@@ -352,7 +352,6 @@ namespace COM.XmlOperate
 
         private static DataGridColumn CreatTextBoxColumn(MyGrid.Column item)
         {
-            //新模板
             var cellTemplate = new DataTemplate();
             var binding = new Binding(item.ColName);
             binding.Mode = BindingMode.TwoWay;
@@ -373,17 +372,16 @@ namespace COM.XmlOperate
 
         private static DataGridColumn CreatButtonColumn(MyGrid.Column item)
         {
-            //新模板
             var cellTemplate = new DataTemplate();
             var binding  = new Binding(item.ColName);
             // Button content is display-only, and the button width follows the configured column
             // width.
             binding.Mode = BindingMode.OneWay;
             binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-            var editTextFactory = new FrameworkElementFactory(typeof(HsButton));
-            editTextFactory.SetValue(ContentControl.ContentProperty, binding);
-            editTextFactory.SetValue(TextBox.WidthProperty, (double)item.Width);
-            cellTemplate.VisualTree = editTextFactory;
+            var buttonFactory = new FrameworkElementFactory(typeof(HsButton));
+            buttonFactory.SetValue(ContentControl.ContentProperty, binding);
+            buttonFactory.SetValue(TextBox.WidthProperty, item.Width);
+            cellTemplate.VisualTree = buttonFactory;
             return new DataGridTemplateColumn
             {
                 Width = item.Width,
@@ -397,9 +395,8 @@ namespace COM.XmlOperate
         /// Variant that puts the profit colouring in a full replacement cell template built by
         /// CreateProfitLossCellStyle. DisplayDatagrid uses CreatTextBlockColumn instead.
         /// </summary>
-        private static DataGridColumn CreatTextBlockColumn001(MyGrid.Column item)
+        private static DataGridColumn CreatTextBlockColumnWithProfitCellStyle(MyGrid.Column item)
         {
-            //原版
             DataGridTextColumn textColumns = new DataGridTextColumn();
             textColumns.Width = item.Width;
             textColumns.MaxWidth = MaxColunmWidth;
@@ -441,19 +438,19 @@ namespace COM.XmlOperate
         /// SortMemberPath keeps header sorting, and no MaxWidth cap is applied. Other columns are
         /// plain text columns.
         /// </summary>
-        private static DataGridColumn CreatTextBlockColumn002(MyGrid.Column item)
+        private static DataGridColumn CreatTextBlockTemplateColumn(MyGrid.Column item)
         {
             //样式写到TextBlock
             //如果是收益收益（两列）：添加TextBlock的Foreground绑定负数（红色）
             if (Array.IndexOf(ProfitLossColumns, item.ColName) >= 0)
             {
-                // 4. 核心：DataGridTemplateColumn + 垂直对齐模板 + TextBlock的Foreground绑定样式
+                // DataGridTemplateColumn + 垂直对齐模板 + TextBlock的Foreground绑定样式
                 var textColumn = new DataGridTemplateColumn();
                 textColumn.Width = item.Width;
                 textColumn.Header = item.HeaderText;
                 textColumn.SortMemberPath = item.ColName; // 保留排序功能
 
-                // 4.1 垂直对齐模板（居中）
+                // 垂直对齐模板（居中）
                 var cellTemplate = new DataTemplate();
                 var textBlockFactory = new FrameworkElementFactory(typeof(TextBlock));
 
@@ -467,12 +464,12 @@ namespace COM.XmlOperate
                 textBinding.StringFormat = item.DisplayFormat;
                 textBlockFactory.SetBinding(TextBlock.TextProperty, textBinding);
 
-                // 4.2 核心：TextBlock的Foreground绑定样式设置的转换器（负数转红色）
+                // TextBlock的Foreground绑定样式设置的转换器（负数转红色）
                 Binding foregroundBinding = new Binding(item.ColName);
                 foregroundBinding.Converter = cvtProfitLoss;
                 textBlockFactory.SetBinding(TextBlock.ForegroundProperty, foregroundBinding);
 
-                // 4.3 垂直对齐（强制居中）
+                // 垂直对齐（强制居中）
                 textBlockFactory.SetValue(TextBlock.VerticalAlignmentProperty, VerticalAlignment.Center);
                 textBlockFactory.SetValue(TextBlock.MarginProperty, new Thickness(4, 0, 4, 0));
                 HorizontalAlignment hAlign = HorizontalAlignment.Center;
@@ -489,10 +486,10 @@ namespace COM.XmlOperate
                 cellTemplate.VisualTree = textBlockFactory;
                 textColumn.CellTemplate = cellTemplate;
 
-                // 4.4 单元格水平对齐
+                // 单元格水平对齐
                 textColumn.CellStyle = String2Horali(item.Halignment);
 
-                // 4.5 排序开关
+                // 排序开关
                 if (!item.CanSort)
                 {
                     textColumn.CanUserSort = false;
@@ -504,13 +501,12 @@ namespace COM.XmlOperate
             else
             {
 
-                //原版
                 DataGridTextColumn textColumns = new DataGridTextColumn();
                 textColumns.Width = item.Width;
                 textColumns.MaxWidth = MaxColunmWidth;
                 textColumns.Header = item.HeaderText;
 
-                textColumns.CellStyle = String2Horali(item.Halignment); ;
+                textColumns.CellStyle = String2Horali(item.Halignment);
 
 
                 if (!item.CanSort)
@@ -621,8 +617,8 @@ namespace COM.XmlOperate
         {
             string strValue = null;
             var columnLayout = MyColumnLayout.CreateInstance();
-            var Gindex = T2FuncPara.GetT2FunctionID(funcID);
-            MyGrid.Column column = columnLayout.FindGroupByName(Gindex.ToString()).FindGridByName(datagridName).ColumnList.
+            var functionId = T2FuncPara.GetT2FunctionID(funcID);
+            MyGrid.Column column = columnLayout.FindGroupByName(functionId.ToString()).FindGridByName(datagridName).ColumnList.
                 FirstOrDefault(t => t.ColName == attr);
 
             if (column != null)
@@ -635,11 +631,10 @@ namespace COM.XmlOperate
         public static MyGrid GetGrid(int funcID, string datagridName)
         {
             var columnLayout = MyColumnLayout.CreateInstance();
-            var Gindex = funcID;
             // Unlike DisplayDatagrid, a missing group returns nothing usable here and throws
             // instead of returning null.
-            MyGrid buyGrid = columnLayout.FindGroupByName(Gindex.ToString()).FindGridByName(datagridName);
-            return buyGrid;
+            MyGrid grid = columnLayout.FindGroupByName(funcID.ToString()).FindGridByName(datagridName);
+            return grid;
         }
 
         public static string GetT2OutPara(MyGrid targetGrid, string attrName)
@@ -665,10 +660,10 @@ namespace COM.XmlOperate
         public static Dictionary<string, string> GetT2OutParaDic(int funcID, string datagridName, IEnumerable<string> listAttr)
         {
             Dictionary<string, string> dicAttr = new Dictionary<string, string>();
-            MyGrid buyGrid = GetGrid(funcID, datagridName);
+            MyGrid grid = GetGrid(funcID, datagridName);
             foreach (var item in listAttr)
             {
-                MyGrid.Column column = buyGrid.ColumnList.FirstOrDefault(t => t.ColName == item);
+                MyGrid.Column column = grid.ColumnList.FirstOrDefault(t => t.ColName == item);
                 if (column != null)
                 {
                     dicAttr.Add(item, column.ColValue);
@@ -684,12 +679,12 @@ namespace COM.XmlOperate
         public static Dictionary<string, string> GetT2OutParaDic(int funcID, string datagridName)
         {
             Dictionary<string, string> dicAttr = new Dictionary<string, string>();
-            MyGrid buyGrid = GetGrid(funcID, datagridName);
+            MyGrid grid = GetGrid(funcID, datagridName);
             // If the layout has two columns with the same ColName, Add throws on the second. Each
             // value comes from the first matching column.
-            foreach (var item in buyGrid.ColumnList.Select(x => x.ColName))
+            foreach (var item in grid.ColumnList.Select(x => x.ColName))
             {
-                MyGrid.Column column = buyGrid.ColumnList.FirstOrDefault(t => t.ColName == item);
+                MyGrid.Column column = grid.ColumnList.FirstOrDefault(t => t.ColName == item);
                 if (column != null)
                 {
                     dicAttr.Add(item, column.ColValue);
@@ -708,8 +703,8 @@ namespace COM.XmlOperate
         public static List<string> GetDataName(int funcID, string datagridName)
         {
             List<string> listString = new List<string>();
-            MyGrid buyGrid = GetGrid(funcID, datagridName);
-            foreach (var item in buyGrid.ColumnList)
+            MyGrid grid = GetGrid(funcID, datagridName);
+            foreach (var item in grid.ColumnList)
             {
                 if (item.Visible)
                 {

@@ -20,23 +20,23 @@ namespace COM.XmlOperate
         private static List<MenuInfo> menus = null;
         private static List<MenuInfo> menusHang = null;
         private const string xmlPath = @"Config/sys/SystemFuncAll/SpotSaleMenus.xml";
-        private const string mentXPath = "SpotSaleMenus/Func";
+        private const string menuXPath = "SpotSaleMenus/Func";
         private const string xmlHangPath = @"Config/sys/SystemFuncAll/HangMenu.xml";
-        private const string mentHangXPath = "HangMenu/Func";
+        private const string menuHangXPath = "HangMenu/Func";
 
         /// <summary>
         /// 在菜单列表中查找指定ID的菜单，返回其所在顶级菜单的索引（找不到返回-1）
         /// </summary>
-        /// <param name="dic"></param>
+        /// <param name="menuList"></param>
         /// <param name="id"></param>
         /// <param name="mi">找到的菜单</param>
         /// <returns></returns>
-        public static int IndexOfParent(List<MenuInfo> dic, int id, out MenuInfo mi)
+        public static int IndexOfParent(List<MenuInfo> menuList, int id, out MenuInfo mi)
         {
             // The index counts top-level entries only, so a match at any depth reports the
             // position of the top-level menu that holds it.
             int index = 0;
-            foreach (MenuInfo info in dic)
+            foreach (MenuInfo info in menuList)
             {
                 if (info.ID == id)
                 {
@@ -57,9 +57,9 @@ namespace COM.XmlOperate
         /// Searches depth-first through every level below the given list and stops at the first ID
         /// that matches, so if an ID appears twice only the earlier one is found.
         /// </summary>
-        private static bool IsInChild(List<MenuInfo> dic, int id, out MenuInfo mi)
+        private static bool IsInChild(List<MenuInfo> menuList, int id, out MenuInfo mi)
         {
-            foreach (MenuInfo info in dic)
+            foreach (MenuInfo info in menuList)
             {
                 if (info.ID == id)
                 {
@@ -83,7 +83,7 @@ namespace COM.XmlOperate
         {
             if (menus == null)
             {
-                menus = ReadXml(xmlPath, mentXPath);
+                menus = ReadXml(xmlPath, menuXPath);
 
                 //财务管理的菜单是个二级菜单的父菜单，需判断功能号18是否返回来判断是否显示菜单
                 //这里传入的mi只用来做判断
@@ -143,14 +143,14 @@ namespace COM.XmlOperate
         {
             if (menusHang == null)
             {
-                menusHang = ReadXml(xmlHangPath, mentHangXPath);
+                menusHang = ReadXml(xmlHangPath, menuHangXPath);
             }
             else
             {
                 // Clearing the old list also empties any list an earlier caller still holds,
                 // because the field is then replaced with a new list.
                 menusHang.Clear();
-                menusHang = ReadXml(xmlHangPath, mentHangXPath);
+                menusHang = ReadXml(xmlHangPath, menuHangXPath);
             }
 
             return menusHang;

@@ -12,8 +12,7 @@ namespace COM.XmlOperate
     public class T2FuncPara
     {
         /// <summary>
-        /// This comment says a code may repeat, but each code is added once with one list, and the
-        /// tree's handling of duplicate keys is not shown here.
+        /// Each code maps to its Parameter elements (Name and Value), in file order.
         /// </summary>
         private static LeftLeaningRedBlackTree<int, List<T2ParaModel>> t2paraTree; //T2功能号以及对应参数,用红黑树存储,T2功能号可能会有重复，所以对应的参数是一个列表
 
