@@ -38,7 +38,6 @@ namespace COM.T2
                     List<object> values = new List<object>() { marketId};
                     
                     T2Exception t2ex = null;
-                    string errorInfo = string.Empty;
                     AsyncSendT2(funcID, "tradeStatus", keys, values, callback, ref t2ex);
                     result = t2ex == null;
                 }
@@ -286,8 +285,8 @@ namespace COM.T2
                     
                     List<string> keys = T2FuncPara.GetT2Para(functionID);
 
-                    List<object> values = new List<object>() { account.TrimEnd(), pwd, GlobalData.ClientIP, "0", "pcClient", "7", checkCode, token };
-                    List<object> logValues = new List<object>() { account.TrimEnd(), '*', GlobalData.ClientIP, "0", "pcClient", "7", checkCode, token };
+                    List<object> values = new List<object>() { account.TrimEnd(), pwd, GlobalData.ClientIP, T2Data.ExchangeID, T2Data.BizType, T2Data.OpEntrustWay, checkCode, token };
+                    List<object> logValues = new List<object>() { account.TrimEnd(), '*', GlobalData.ClientIP, T2Data.ExchangeID, T2Data.BizType, T2Data.OpEntrustWay, checkCode, token };
                     string logContent = TradeHelper.GetTradeInfoStr(functionID, "Login", keys, logValues);
                     UcfContext.LogInfo(logContent);
 
@@ -335,7 +334,7 @@ namespace COM.T2
                     //使用用户ID和根用户ID来区分交易账户还是根账户
                     if (dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("user_id") && dt.Columns.Contains("root_user_id"))
                     {
-                        string userId = dt.Rows[0]["user_id"].ToString(); ;
+                        string userId = dt.Rows[0]["user_id"].ToString();
                         string rootUserId = dt.Rows[0]["root_user_id"].ToString();
                         if (userId == rootUserId && userId != string.Empty)
                         {
@@ -635,12 +634,12 @@ namespace COM.T2
 
                     List<string> keys = T2FuncPara.GetT2Para(functionID);
 
-                    List<object> values = new List<object>() { GlobalData.Account, GlobalData.ClientIP, "7", GlobalData.UserId };
-                    List<object> logValues = new List<object>() { GlobalData.Account, GlobalData.ClientIP, "7", GlobalData.UserId };
+                    List<object> values = new List<object>() { GlobalData.Account, GlobalData.ClientIP, T2Data.OpEntrustWay, GlobalData.UserId };
+                    List<object> logValues = new List<object>() { GlobalData.Account, GlobalData.ClientIP, T2Data.OpEntrustWay, GlobalData.UserId };
 
                     string logContent = TradeHelper.GetTradeInfoStr(functionID, "ExitClient", keys, logValues);
                     UcfContext.LogInfo(logContent);
-                    DataTable _dtTmp = UcfContext.T2.GetDataTable(esbMsg, keys, values);
+                    UcfContext.T2.GetDataTable(esbMsg, keys, values);
 
                 }
                 catch (T2Exception ex)
@@ -874,7 +873,7 @@ namespace COM.T2
 
                 string rootID = GlobalData.RootOperator ? GlobalData.UserId : GlobalData.RootUserId;
 
-                List<object> values = new List<object>() { rootID, "pcClient" };
+                List<object> values = new List<object>() { rootID, T2Data.BizType };
                 //异步
                 try
                 {
@@ -930,8 +929,7 @@ namespace COM.T2
 
                     if (marketList.Count > 0)
                     {
-                        IT2DataHandler t2 = UcfContext.T2;
-                        IT2Packer packer = t2.GetT2Packer();
+                        IT2Packer packer = UcfContext.T2.GetT2Packer();
                         try
                         {
                             values[3] = AddMarketIDListPack(packer, marketList);
@@ -1190,8 +1188,7 @@ namespace COM.T2
                 List<object> values = new List<object>() { opId, rootId, agreeType, GlobalData.ClientIP, "", "" };
                 if (signIdList.Count > 0)
                 {
-                    IT2DataHandler t2 = UcfContext.T2;
-                    IT2Packer packer = t2.GetT2Packer();
+                    IT2Packer packer = UcfContext.T2.GetT2Packer();
                     try
                     {
                         values[4] = AddSignIDListPack(packer, signIdList, "0");
@@ -1202,8 +1199,7 @@ namespace COM.T2
                
                 if (signCenterIdList.Count > 0)
                 {
-                    IT2DataHandler t2 = UcfContext.T2;
-                    IT2Packer packer = t2.GetT2Packer();
+                    IT2Packer packer = UcfContext.T2.GetT2Packer();
                     try
                     {
                         values[5] = AddSignIDListPack(packer, signCenterIdList, "1");
@@ -1362,7 +1358,7 @@ namespace COM.T2
                     UcfContext.T2.ReleaseT2Esbmsg(esbMsg);
                 }
 
-                bool isValue = (result == "1" ? true : false);
+                bool isValue = result == "1";
                 GlobalData.KLineAuthorityDic[11112]=isValue;
 
                 UcfContext.LogInfo("订单交易的k线权限为 " + result);
@@ -1409,7 +1405,7 @@ namespace COM.T2
                 {
                     UcfContext.T2.ReleaseT2Esbmsg(esbMsg);
                 }
-                bool isValue = (result == "1" ? true : false);
+                bool isValue = result == "1";
                 GlobalData.KLineAuthorityDic[11115] = isValue;
 
                 UcfContext.LogInfo("预售的k线权限为 " + result);
@@ -1423,7 +1419,6 @@ namespace COM.T2
 
         public static void UpdateSession(OnReceivedDataTableDelegate callback)
         {
-            bool resultValue;
             int functionID = T2FunctionID.UpdateSession;
             if (UcfContext.T2.Connected)
             {
@@ -1433,7 +1428,6 @@ namespace COM.T2
                 List<string> keys = T2FuncPara.GetT2Para(functionID);
 
                 List<object> values = new List<object>() { GlobalData.UserId};
-                DataTable dt = null;
                 try
                 {
                     esbMsg = UcfContext.T2.GetT2Esbmsg(functionID, -1, -1, -1, -1);
@@ -1447,13 +1441,11 @@ namespace COM.T2
                 }
                 catch (T2Exception ex)
                 {
-                    resultValue = true;
                     UcfContext.LogError(ex.ToString());
 
                 }
                 catch (Exception ex)
                 {
-                    resultValue = true;
                     UcfContext.LogError(ex.ToString());
                 }
                 finally
@@ -1462,11 +1454,6 @@ namespace COM.T2
                 }
 
             }
-            else
-            {
-                resultValue = true;
-            }
-
         }
         #endregion
 
@@ -2242,7 +2229,7 @@ namespace COM.T2
         public static bool RegistorSys(string account, string partFullName, string pwd, string certType,string  certNo,string perZipcode,string cellPhone, string perEmail, string regChkCode,OnReceivedDataTableDelegate callback)
         {
 
-            List<string> listXW = new List<string>() 
+            List<string> formKeys = new List<string>() 
                         { 
                         "formCode",
                         "status",
@@ -2263,12 +2250,12 @@ namespace COM.T2
 
                         
                         };
-            List<object> valueXW = new List<object>()  
+            List<object> formValues = new List<object>()  
                     {
                         "BASIC_MCHT_USER_FORM",
                         '3',
                         "userReg",
-                        "0",
+                        T2Data.ExchangeID,
                        
                        account,
                         partFullName,
@@ -2289,9 +2276,9 @@ namespace COM.T2
                     esbMsg = UcfContext.T2.GetT2Esbmsg(306118, -1, -1, -1, -1);
                     esbMsg.SystemNo = 2;
 
-                    List<object> logValueXW = new List<object>(valueXW);
-                    logValueXW[6] = '*';
-                    string logContent = TradeHelper.GetTradeInfoStr(306118, "会员注册", listXW, logValueXW);
+                    List<object> logFormValues = new List<object>(formValues);
+                    logFormValues[6] = '*';
+                    string logContent = TradeHelper.GetTradeInfoStr(306118, "会员注册", formKeys, logFormValues);
                     UcfContext.LogInfo(logContent);
 
                   
@@ -2299,7 +2286,7 @@ namespace COM.T2
                     { 
                         "jsonObject"
                     };
-                    List<object> values = new List<object>() { GetJsonObject(listXW, valueXW) };
+                    List<object> values = new List<object>() { GetJsonObject(formKeys, formValues) };
 
                     UcfContext.T2.AsyncGetDataTable(esbMsg,callback, jsonKeys, values);
 
@@ -2399,7 +2386,6 @@ namespace COM.T2
 
                 T2Exception t2ex = null;
 
-                string err = string.Empty;
                 AsyncSendT2(314308, "注册验证码", keys, values, callback, ref t2ex);
                 if (t2ex != null)
                     return false;
