@@ -1,3 +1,4 @@
+using COM.Model;
 using HSUCF.Communication;
 using HSUCF.WPF.Core;
 using System;
@@ -49,7 +50,7 @@ namespace COM.T2
                 List<string> authParameter = new List<string>
                         { "trade_user_id", "trade_account", "goods_code", "goods_mode"};
                 List<object> authValue = new List<object>
-                       { COM.Model.GlobalData.UserId, tradeAccount, code, string.IsNullOrEmpty(goosMode) ? "10" : goosMode };
+                       { GlobalData.UserId, tradeAccount, code, string.IsNullOrEmpty(goosMode) ? "10" : goosMode };
                 int cmdId = 305681;
                 T2Helper.AddCMDInfo(cmdId, "委托商品信息查询", authParameter, authValue);
                 try
@@ -66,12 +67,12 @@ namespace COM.T2
                         {
                             string strName = "";
                             decimal decPrice = 0m;
-                            COM.Model.GlobalData.IPOPrice = new Dictionary<string, decimal>();
+                            GlobalData.IPOPrice = new Dictionary<string, decimal>();
                             for (int i = 0; i < dataTable.Rows.Count; i++)
                             {
                                 strName = dataTable.Rows[i]["goods_code"].ToString();
                                 decPrice = Convert.ToDecimal(dataTable.Rows[i]["issue_price_t"]);
-                                COM.Model.GlobalData.IPOPrice.Add(strName, decPrice);
+                                GlobalData.IPOPrice.Add(strName, decPrice);
                             }
                         }
                     }

@@ -1,7 +1,10 @@
+using COM.Model;
 using HSUCF.Communication;
+using HSUCF.WPF.Core;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Text;
 
 namespace COM.T2
 {
@@ -21,33 +24,33 @@ namespace COM.T2
 		/// </summary>
 		public static IMC2Subscriber InitMCSubscriber(string topic, OnReceivedPubMsgEventHandler Recieved)
 		{
-			IMC2Subscriber iMC2Subscriber = null;
+			IMC2Subscriber subscriber = null;
 			if (!dicMc.ContainsKey(topic))
 			{
 				try
 				{
-					iMC2Subscriber = HSUCF.WPF.Core.UcfContext.GetSubscriber(topic, 30000);
+					subscriber = UcfContext.GetSubscriber(topic, 30000);
 					// The handler is attached before subscribing so no push that arrives right
 					// after the subscribe is missed.
-					iMC2Subscriber.OnPublished += Recieved.Invoke;
-					SubTopic(iMC2Subscriber, topic);
-					dicMc.Add(topic, iMC2Subscriber);
+					subscriber.OnPublished += Recieved.Invoke;
+					SubTopic(subscriber, topic);
+					dicMc.Add(topic, subscriber);
 				}
 				catch (MC2Exception ex)
 				{
-					HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
-					if (iMC2Subscriber != null)
+					UcfContext.LogError(ex.ToString());
+					if (subscriber != null)
 					{
-						((IDisposable)iMC2Subscriber).Dispose();
-						iMC2Subscriber = null;
+						((IDisposable)subscriber).Dispose();
+						subscriber = null;
 					}
 				}
 			}
 			else
 			{
-				iMC2Subscriber = dicMc[topic];
+				subscriber = dicMc[topic];
 			}
-			return iMC2Subscriber;
+			return subscriber;
 		}
 
 		/// <summary>
@@ -61,19 +64,19 @@ namespace COM.T2
 			{
 				return null;
 			}
-			IT2UnPacker iT2UnPacker = new T2UnPacker(data);
-			if (iT2UnPacker.IsEmpty)
+			IT2UnPacker unPacker = new T2UnPacker(data);
+			if (unPacker.IsEmpty)
 			{
 				return null;
 			}
-			DataTable dataTable = iT2UnPacker.ToDataTable();
+			DataTable dataTable = unPacker.ToDataTable();
 			if (dataTable == null || dataTable.Rows.Count < 1)
 			{
-				HSUCF.WPF.Core.UcfContext.LogInfo("MC Return Error Msg");
+				UcfContext.LogInfo("MC Return Error Msg");
 			}
 			else
 			{
-				System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
+				StringBuilder stringBuilder = new StringBuilder();
 				stringBuilder.Append("MC Get Return");
 				int count = dataTable.Columns.Count;
 				DataRow dataRow = dataTable.Rows[0];
@@ -82,7 +85,7 @@ namespace COM.T2
 				{
 					stringBuilder.Append(dataRow[i].ToString());
 				}
-				HSUCF.WPF.Core.UcfContext.LogInfo(stringBuilder.ToString());
+				UcfContext.LogInfo(stringBuilder.ToString());
 			}
 			return dataTable;
 		}
@@ -95,120 +98,120 @@ namespace COM.T2
 		private static void SubTopic(IMC2Subscriber subscriber, string topicName)
 		{
 			int sendInterval = 0;
-			using (IMC2SubscribeParameter iMC2SubscribeParameter = new MC2SubscribeParameter())
+			using (IMC2SubscribeParameter parameter = new MC2SubscribeParameter())
 			{
-				iMC2SubscribeParameter.TopicName = topicName;
-				iMC2SubscribeParameter.FromNow = true;
-				iMC2SubscribeParameter.Replace = true;
-				iMC2SubscribeParameter.SendInterval = sendInterval;
+				parameter.TopicName = topicName;
+				parameter.FromNow = true;
+				parameter.Replace = true;
+				parameter.SendInterval = sendInterval;
 				if ("EXCH_ACCOUC_STATE_NOTICE" == topicName)
 				{
-					iMC2SubscribeParameter.SetFilter("positionAccount", COM.Model.GlobalData.UserId);
-					iMC2SubscribeParameter.SetReturnField("op_ip");
-					iMC2SubscribeParameter.SetReturnField("op_entrust_way");
-					iMC2SubscribeParameter.SetReturnField("positionAccount");
+					parameter.SetFilter("positionAccount", GlobalData.UserId);
+					parameter.SetReturnField("op_ip");
+					parameter.SetReturnField("op_entrust_way");
+					parameter.SetReturnField("positionAccount");
 				}
 				else if ("exchange.uft.entrust.swap.remind" == topicName)
 				{
 					// With no market 11112 in MarketDic no filter is set, so the subscription is
 					// unfiltered.
-					if (COM.Model.GlobalData.MarketDic.ContainsKey(11112))
+					if (GlobalData.MarketDic.ContainsKey(11112))
 					{
-						string text = COM.Model.GlobalData.MarketDic[11112];
+						string marketId = GlobalData.MarketDic[11112];
 						string tradeAccount = "";
-						List<COM.Model.TradeAccountModel> marketTradeAccount = COM.Model.GlobalData.GetMarketTradeAccount(text);
+						List<TradeAccountModel> marketTradeAccount = GlobalData.GetMarketTradeAccount(marketId);
 						// When the market has no trade account the filter is set to an empty
 						// string rather than left off.
 						if (marketTradeAccount.Count > 0)
 						{
 							tradeAccount = marketTradeAccount[0].TradeAccount;
 						}
-						iMC2SubscribeParameter.SetFilter("market_id", text);
-						iMC2SubscribeParameter.SetFilter("trade_account", tradeAccount);
+						parameter.SetFilter("market_id", marketId);
+						parameter.SetFilter("trade_account", tradeAccount);
 					}
 				}
 				else if ("exchange.uft.report.ys.advance" == topicName)
 				{
-					if (COM.Model.GlobalData.MarketDic.ContainsKey(11115))
+					if (GlobalData.MarketDic.ContainsKey(11115))
 					{
-						string value = COM.Model.GlobalData.MarketDic[11115];
-						iMC2SubscribeParameter.SetFilter("market_id", value);
-						iMC2SubscribeParameter.SetReturnField("goods_code");
-						iMC2SubscribeParameter.SetReturnField("buyer_account_no");
-						iMC2SubscribeParameter.SetReturnField("seller_account_no");
+						string marketId = GlobalData.MarketDic[11115];
+						parameter.SetFilter("market_id", marketId);
+						parameter.SetReturnField("goods_code");
+						parameter.SetReturnField("buyer_account_no");
+						parameter.SetReturnField("seller_account_no");
 					}
 				}
 				else if ("exchange.uft.market.status" == topicName)
 				{
-					iMC2SubscribeParameter.SetReturnField("market_id");
-					iMC2SubscribeParameter.SetReturnField("trade_mode");
-					iMC2SubscribeParameter.SetReturnField("market_status");
+					parameter.SetReturnField("market_id");
+					parameter.SetReturnField("trade_mode");
+					parameter.SetReturnField("market_status");
 				}
 				else if (topicName == "exchange.ct.message.notify")
 				{
-					if (COM.Model.GlobalData.MarketDic.ContainsKey(11112))
+					if (GlobalData.MarketDic.ContainsKey(11112))
 					{
-						string value2 = COM.Model.GlobalData.MarketDic[11112];
-						iMC2SubscribeParameter.SetFilter("market_id", value2);
-						iMC2SubscribeParameter.SetFilter("user_id", COM.Model.GlobalData.RootUserId);
+						string marketId = GlobalData.MarketDic[11112];
+						parameter.SetFilter("market_id", marketId);
+						parameter.SetFilter("user_id", GlobalData.RootUserId);
 					}
 				}
 				else if (topicName == "notice.update.notify.message")
 				{
-					iMC2SubscribeParameter.SetReturnField("market_id");
-					iMC2SubscribeParameter.SetReturnField("notice_code");
-					iMC2SubscribeParameter.SetReturnField("notice_type");
-					iMC2SubscribeParameter.SetReturnField("notice_title");
+					parameter.SetReturnField("market_id");
+					parameter.SetReturnField("notice_code");
+					parameter.SetReturnField("notice_type");
+					parameter.SetReturnField("notice_title");
 					// Notices are the only topic that also receives messages published before the
 					// subscribe.
-					iMC2SubscribeParameter.FromNow = false;
+					parameter.FromNow = false;
 				}
 				else if (topicName == "webmsg.update.notify.message")
 				{
-					iMC2SubscribeParameter.SetFilter("user_id", COM.Model.GlobalData.UserId);
+					parameter.SetFilter("user_id", GlobalData.UserId);
 				}
 				else if (topicName == "exchange.uft.entrust.status")
 				{
-					iMC2SubscribeParameter.SetFilter("user_id", COM.Model.GlobalData.UserId);
-					iMC2SubscribeParameter.SetReturnField("entrust_no");
-					iMC2SubscribeParameter.SetReturnField("withdraw_no");
+					parameter.SetFilter("user_id", GlobalData.UserId);
+					parameter.SetReturnField("entrust_no");
+					parameter.SetReturnField("withdraw_no");
 				}
 				else if ("exchange.uft.report.lx.match" == topicName)
 				{
-					if (COM.Model.GlobalData.MarketDic.ContainsKey(11112))
+					if (GlobalData.MarketDic.ContainsKey(11112))
 					{
-						string tradeAccount2 = "";
-						string text2 = COM.Model.GlobalData.MarketDic[11112];
-						List<COM.Model.TradeAccountModel> marketTradeAccount2 = COM.Model.GlobalData.GetMarketTradeAccount(text2);
-						if (marketTradeAccount2.Count > 0)
+						string tradeAccount = "";
+						string marketId = GlobalData.MarketDic[11112];
+						List<TradeAccountModel> marketTradeAccount = GlobalData.GetMarketTradeAccount(marketId);
+						if (marketTradeAccount.Count > 0)
 						{
-							tradeAccount2 = marketTradeAccount2[0].TradeAccount;
+							tradeAccount = marketTradeAccount[0].TradeAccount;
 						}
-						iMC2SubscribeParameter.SetFilter("market_id", text2);
-						iMC2SubscribeParameter.SetFilter("trade_account", tradeAccount2);
-						iMC2SubscribeParameter.SetReturnField("market_id");
-						iMC2SubscribeParameter.SetReturnField("trade_account");
-						iMC2SubscribeParameter.SetReturnField("entrust_no");
-						iMC2SubscribeParameter.SetReturnField("business_no");
-						iMC2SubscribeParameter.SetReturnField("business_time");
-						iMC2SubscribeParameter.SetReturnField("business_price");
-						iMC2SubscribeParameter.SetReturnField("business_price_t");
-						iMC2SubscribeParameter.SetReturnField("business_amount");
-						iMC2SubscribeParameter.SetReturnField("entrust_bs");
+						parameter.SetFilter("market_id", marketId);
+						parameter.SetFilter("trade_account", tradeAccount);
+						parameter.SetReturnField("market_id");
+						parameter.SetReturnField("trade_account");
+						parameter.SetReturnField("entrust_no");
+						parameter.SetReturnField("business_no");
+						parameter.SetReturnField("business_time");
+						parameter.SetReturnField("business_price");
+						parameter.SetReturnField("business_price_t");
+						parameter.SetReturnField("business_amount");
+						parameter.SetReturnField("entrust_bs");
 					}
 				}
 				else
 				{
-					iMC2SubscribeParameter.SetReturnField("goods_code");
+					parameter.SetReturnField("goods_code");
 				}
 				try
 				{
 					// Waits up to 3000 ms. A failure is logged and passed on to the caller.
-					subscriber.Subscribe(iMC2SubscribeParameter, 3000u);
+					subscriber.Subscribe(parameter, 3000u);
 				}
 				catch (MC2Exception ex)
 				{
-					HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
+					UcfContext.LogError(ex.ToString());
 					throw;
 				}
 			}
@@ -228,7 +231,7 @@ namespace COM.T2
 				}
 				catch (MC2Exception ex)
 				{
-					HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
+					UcfContext.LogError(ex.ToString());
 				}
 				finally
 				{
@@ -244,10 +247,10 @@ namespace COM.T2
 		/// </summary>
 		public static void CancelTopic(string topicName)
 		{
-			IMC2Subscriber iMC2Subscriber = null;
+			IMC2Subscriber subscriber = null;
 			if (dicMc.ContainsKey(topicName))
 			{
-				iMC2Subscriber = dicMc[topicName];
+				subscriber = dicMc[topicName];
 				dicMc.Remove(topicName);
 			}
 			else
@@ -256,15 +259,15 @@ namespace COM.T2
 			}
 			try
 			{
-				iMC2Subscriber.CancelSubscribe(topicName);
+				subscriber.CancelSubscribe(topicName);
 			}
 			catch (MC2Exception ex)
 			{
-				HSUCF.WPF.Core.UcfContext.LogError(ex.ToString());
+				UcfContext.LogError(ex.ToString());
 			}
 			finally
 			{
-				((IDisposable)iMC2Subscriber).Dispose();
+				((IDisposable)subscriber).Dispose();
 			}
 		}
 	}

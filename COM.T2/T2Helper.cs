@@ -28,16 +28,15 @@ namespace COM.T2
 				winT2MessageModel.SendMsg = funcPara;
 				winT2MessageModel.SendMsgValue = funcValue;
 				winT2MessageModel.Date = DateTime.Now;
-				WinT2MessageModel winT2MessageModel2 = winT2MessageModel;
 				lock (lockObj)
 				{
 					if (lstT2CMD == null)
 					{
 						lstT2CMD = new List<WinT2MessageModel>();
 					}
-					lstT2CMD.Add(winT2MessageModel2);
+					lstT2CMD.Add(winT2MessageModel);
 				}
-				WinT2MessageViewModel.GetInstance(null).AddModel(winT2MessageModel2);
+				WinT2MessageViewModel.GetInstance(null).AddModel(winT2MessageModel);
 			}
 		}
 
